@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Threading;
 
 namespace EvtaNo;
@@ -48,8 +49,20 @@ public class BlankPageDetectorPdf
         return res;
     }
 
+    /// <summary>
+    /// False when the page's content sets a fill or stroke colour that is not white: gray and RGB
+    /// components are white at 1, CMYK (k, K) at 0 0 0 0.
+    /// </summary>
     private bool HasOnlyWhiteColor(Aspose.Pdf.Page page)
     {
+        foreach (Aspose.Pdf.Operator op in page.Contents)
+        {
+            double white = op.Name.ToLower() == "k" ? 0 : 1;
+            if (op.Color.Any(c => c != white))
+            {
+                return false;
+            }
+        }
         return true;
     }
 

@@ -1,0 +1,9 @@
+using CECommon.Interfaces;
+
+namespace CECommon.Structures
+{
+    public class Alternative : IAlternative
+    {
+        public int PageIndex { get; set; }
+    }
+}
