@@ -30,12 +30,11 @@ namespace CEActExtraction.Settings.ExtractionTypes
                     foreach (Match match in Regex.Matches(page.Text, Expression))
                     {
                         hits.Add(new Alternative() { PageIndex = page.PageIndex });
+                        if (reportProgress) progress?.Report(new ProgressMessage("Locator hit on page: " + page.PageIndex, processId));
                         if (!allMatches) return hits;
                     }
                 }
             }
-
-            if (reportProgress) progress?.Report(new ProgressMessage("Locator hits found: " + hits.Count, processId));
 
             return hits;
         }
