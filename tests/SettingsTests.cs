@@ -12,14 +12,14 @@ namespace EvtaNo.Tests
 {
     public class SettingsTests
     {
-        private static RemovalSettings Pages(PageRemovalTypes type)
+        internal static RemovalSettings Pages(PageRemovalTypes type)
         {
             var settings = new RemovalSettings { RemovalType = RemovalTypes.RemovePages };
             ((PageRemovalSettings)settings.RemovalTypeObject).PageRemovalType = type;
             return settings;
         }
 
-        private static T TypeObject<T>(RemovalSettings settings) where T : class
+        internal static T TypeObject<T>(RemovalSettings settings) where T : class
         {
             return ((PageRemovalSettings)settings.RemovalTypeObject).PageRemovalTypeObject as T;
         }
@@ -42,7 +42,7 @@ namespace EvtaNo.Tests
             }
         }
 
-        private static RegexLocator Register(string expression)
+        internal static RegexLocator Register(string expression)
         {
             var locator = new RegexLocator { Expression = expression };
             LocatorsCollection.AddItemGlobal(locator, false);
