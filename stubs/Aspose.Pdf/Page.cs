@@ -99,8 +99,8 @@ namespace Aspose.Pdf
         }
 
         /// <summary>
-        /// Writes the image as PNG; an image PdfPig cannot decode (such as JPEG) is written as its
-        /// stored bytes, which are then a file format of their own.
+        /// Writes the image as PNG; an image PdfPig cannot decode to PNG (such as JPEG) is written
+        /// as its stored bytes, which System.Drawing reads for JPEG.
         /// </summary>
         public void Save(Stream stream)
         {
