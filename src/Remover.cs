@@ -215,73 +215,84 @@ namespace EvtaNo
                 case PageRemovalTypes.Complex:
                     PageRemovalTypePattern complexOptions = settings.PageRemovalTypeObject as PageRemovalTypePattern;
                     // One temporary single-page file is reused for every page and deleted after
-                    // the loop.
+                    // the loop, also when the loop fails.
                     string tmpFileName = srcFile.FileName + "_tmp.pdf";
                     List<OcrResult> ocrResult = new List<OcrResult>();
 
-                    using (Aspose.Pdf.Document doc = new Aspose.Pdf.Document(srcFile.FileName))
+                    try
                     {
-                        for (int i = 1; i <= doc.Pages.Count; i++)
+                        using (Aspose.Pdf.Document doc = new Aspose.Pdf.Document(srcFile.FileName))
                         {
-                            ct.ThrowIfCancellationRequested();
-
-                            using (Aspose.Pdf.Document tmpDoc = new Aspose.Pdf.Document())
+                            for (int i = 1; i <= doc.Pages.Count; i++)
                             {
-                                tmpDoc.Pages.Add(doc.Pages[i]);
-                                tmpDoc.Save(tmpFileName);
+                                ct.ThrowIfCancellationRequested();
 
-                                WorkflowDocument testDoc = new WorkflowDocument(Path.GetFileName(tmpFileName), tmpFileName);
-                                testDoc.Children.Add(new WorkflowDocument(Path.GetFileName(tmpFileName), tmpFileName));
-
-                                foreach (OcrResult res in srcFile.OcrResults)
+                                using (Aspose.Pdf.Document tmpDoc = new Aspose.Pdf.Document())
                                 {
-                                    // The single-page file has only page 0, so the matching OCR
-                                    // page is renumbered to 0 before the pattern sees it. The page
-                                    // object is shared, not copied, so its index changes on the
-                                    // source result too until it is set back below.
-                                    OcrPage page = res.Pages.FirstOrDefault(p => p.PageIndex == i - 1);
-                                    if (page != null)
+                                    tmpDoc.Pages.Add(doc.Pages[i]);
+                                    tmpDoc.Save(tmpFileName);
+
+                                    WorkflowDocument testDoc = new WorkflowDocument(Path.GetFileName(tmpFileName), tmpFileName);
+                                    testDoc.Children.Add(new WorkflowDocument(Path.GetFileName(tmpFileName), tmpFileName));
+
+                                    foreach (OcrResult res in srcFile.OcrResults)
                                     {
-                                        page.PageIndex = 0;
-                                        OcrResult newRes = new OcrResult { MediaFileName = tmpFileName, ProfileId = res.ProfileId };
-                                        newRes.Pages.Add(page);
-                                        newRes.ResultType = res.ResultType;
-                                        testDoc.Children.Last().Media[0].OcrResults.Add(newRes);
+                                        // The single-page file has only page 0, so the matching OCR
+                                        // page is renumbered to 0 before the pattern sees it. The page
+                                        // object is shared, not copied, so its index changes on the
+                                        // source result too until it is set back below, also when
+                                        // the pattern throws.
+                                        OcrPage page = res.Pages.FirstOrDefault(p => p.PageIndex == i - 1);
+                                        if (page != null)
+                                        {
+                                            page.PageIndex = 0;
+                                            OcrResult newRes = new OcrResult { MediaFileName = tmpFileName, ProfileId = res.ProfileId };
+                                            newRes.Pages.Add(page);
+                                            newRes.ResultType = res.ResultType;
+                                            testDoc.Children.Last().Media[0].OcrResults.Add(newRes);
+                                        }
                                     }
-                                }
 
-                                // Pattern matching may add OCR results to the test child; these
-                                // are gathered per profile so pages recognised here need not be
-                                // recognised again.
-                                if (complexOptions.Pattern.IsMatch(testDoc, true, progress, ct, projectId, docProcess, true))
-                                {
-                                    pagesToRemove.Add(new Alternative() { PageIndex = i - 1 });
-                                }
-
-                                //store dummy ocr results
-                                foreach (OcrResult res in testDoc.Children.First().Media[0].OcrResults)
-                                {
-                                    // Restores the real page index, i - 1, before the page joins
-                                    // the per-profile collection.
-                                    res.Pages.First().PageIndex = i - 1;
-
-                                    OcrResult existingRes = ocrResult.FirstOrDefault(p => p.ProfileId.Equals(res.ProfileId));
-                                    if (existingRes != null)
+                                    // Pattern matching may add OCR results to the test child; these
+                                    // are gathered per profile so pages recognised here need not be
+                                    // recognised again.
+                                    try
                                     {
-                                        existingRes.Pages.Add(res.Pages.First());
+                                        if (complexOptions.Pattern.IsMatch(testDoc, true, progress, ct, projectId, docProcess, true))
+                                        {
+                                            pagesToRemove.Add(new Alternative() { PageIndex = i - 1 });
+                                        }
                                     }
-                                    else
+                                    finally
                                     {
-                                        ocrResult.Add(res);
+                                        //store dummy ocr results
+                                        foreach (OcrResult res in testDoc.Children.First().Media[0].OcrResults)
+                                        {
+                                            // Restores the real page index, i - 1, before the page joins
+                                            // the per-profile collection.
+                                            res.Pages.First().PageIndex = i - 1;
+
+                                            OcrResult existingRes = ocrResult.FirstOrDefault(p => p.ProfileId.Equals(res.ProfileId));
+                                            if (existingRes != null)
+                                            {
+                                                existingRes.Pages.Add(res.Pages.First());
+                                            }
+                                            else
+                                            {
+                                                ocrResult.Add(res);
+                                            }
+                                        }
                                     }
                                 }
                             }
                         }
+
+                        UpdateOcrResults(srcFile, mainDoc, ocrResult);
                     }
-
-                    UpdateOcrResults(srcFile, mainDoc, ocrResult);
-
-                    File.Delete(tmpFileName);
+                    finally
+                    {
+                        File.Delete(tmpFileName);
+                    }
                     break;
             }
 
@@ -407,62 +418,72 @@ namespace EvtaNo
                     string tmpFileName = srcFile.FileName + "_tmp.tif";
                     List<OcrResult> ocrResult = new List<OcrResult>();
 
-                    using (MagickImageCollection doc = new MagickImageCollection())
+                    try
                     {
-                        doc.Read(srcFile.FileName);
-                        for (int i = 0; i < doc.Count; i++)
+                        using (MagickImageCollection doc = new MagickImageCollection())
                         {
-                            ct.ThrowIfCancellationRequested();
-
-                            // This PDF document is never written to; the frame is saved straight
-                            // as a TIFF file.
-                            using (Aspose.Pdf.Document tmpDoc = new Aspose.Pdf.Document())
+                            doc.Read(srcFile.FileName);
+                            for (int i = 0; i < doc.Count; i++)
                             {
-                                doc[i].Write(tmpFileName);
+                                ct.ThrowIfCancellationRequested();
 
-                                WorkflowDocument testDoc = new WorkflowDocument(Path.GetFileName(tmpFileName), tmpFileName);
-                                testDoc.Children.Add(new WorkflowDocument(Path.GetFileName(tmpFileName), tmpFileName));
-
-                                foreach (OcrResult res in srcFile.OcrResults)
+                                // This PDF document is never written to; the frame is saved straight
+                                // as a TIFF file.
+                                using (Aspose.Pdf.Document tmpDoc = new Aspose.Pdf.Document())
                                 {
-                                    OcrPage page = res.Pages.FirstOrDefault(p => p.PageIndex == i);
-                                    if (page != null)
+                                    doc[i].Write(tmpFileName);
+
+                                    WorkflowDocument testDoc = new WorkflowDocument(Path.GetFileName(tmpFileName), tmpFileName);
+                                    testDoc.Children.Add(new WorkflowDocument(Path.GetFileName(tmpFileName), tmpFileName));
+
+                                    foreach (OcrResult res in srcFile.OcrResults)
                                     {
-                                        page.PageIndex = 0;
-                                        OcrResult newRes = new OcrResult { ProfileId = res.ProfileId };
-                                        newRes.Pages.Add(page);
-                                        newRes.ResultType = res.ResultType;
-                                        testDoc.Children.Last().Media[0].OcrResults.Add(newRes);
+                                        OcrPage page = res.Pages.FirstOrDefault(p => p.PageIndex == i);
+                                        if (page != null)
+                                        {
+                                            page.PageIndex = 0;
+                                            OcrResult newRes = new OcrResult { ProfileId = res.ProfileId };
+                                            newRes.Pages.Add(page);
+                                            newRes.ResultType = res.ResultType;
+                                            testDoc.Children.Last().Media[0].OcrResults.Add(newRes);
+                                        }
                                     }
-                                }
 
-                                if (complexOptions.Pattern.IsMatch(testDoc, true, progress, ct, projectId, docProcess, true))
-                                {
-                                    pagesToRemove.Add(new Alternative() { PageIndex = i });
-                                }
-
-                                //store dummy ocr results
-                                foreach (OcrResult res in testDoc.Children.First().Media[0].OcrResults)
-                                {
-                                    res.Pages.First().PageIndex = i;
-
-                                    OcrResult existingRes = ocrResult.FirstOrDefault(p => p.ProfileId.Equals(res.ProfileId));
-                                    if (existingRes != null)
+                                    try
                                     {
-                                        existingRes.Pages.Add(res.Pages.First());
+                                        if (complexOptions.Pattern.IsMatch(testDoc, true, progress, ct, projectId, docProcess, true))
+                                        {
+                                            pagesToRemove.Add(new Alternative() { PageIndex = i });
+                                        }
                                     }
-                                    else
+                                    finally
                                     {
-                                        ocrResult.Add(res);
+                                        //store dummy ocr results
+                                        foreach (OcrResult res in testDoc.Children.First().Media[0].OcrResults)
+                                        {
+                                            res.Pages.First().PageIndex = i;
+
+                                            OcrResult existingRes = ocrResult.FirstOrDefault(p => p.ProfileId.Equals(res.ProfileId));
+                                            if (existingRes != null)
+                                            {
+                                                existingRes.Pages.Add(res.Pages.First());
+                                            }
+                                            else
+                                            {
+                                                ocrResult.Add(res);
+                                            }
+                                        }
                                     }
                                 }
                             }
                         }
+
+                        UpdateOcrResults(srcFile, mainDoc, ocrResult);
                     }
-
-                    UpdateOcrResults(srcFile, mainDoc, ocrResult);
-
-                    File.Delete(tmpFileName);
+                    finally
+                    {
+                        File.Delete(tmpFileName);
+                    }
 
                     break;
             }
