@@ -22,11 +22,11 @@ namespace EvtaNo.Settings
 
         public override XmlElement SaveToXml(XmlDocument xml)
         {
-            var xml1 = base.SaveToXml(xml);
+            var xmlRlt = base.SaveToXml(xml);
 
-            xml1.AppendChild(BlankPageRemoval.SaveToXml(xml));
+            xmlRlt.AppendChild(BlankPageRemoval.SaveToXml(xml));
 
-            return xml1;
+            return xmlRlt;
         }
 
         public override ActivityProcessType LoadFromXml(XmlNode xnMain, bool optional)
