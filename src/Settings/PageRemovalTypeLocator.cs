@@ -21,8 +21,7 @@ namespace EvtaNo.Settings
             {
                 if (locatorId.Equals(Guid.Empty)) return null;
 
-                var il = LocatorsCollection.GetItem(locatorId);
-                return il;
+                return LocatorsCollection.GetItem(locatorId);
             }
             set
             {
