@@ -5,7 +5,6 @@ using System.Threading;
 using System.Xml;
 using CEActExtraction.Settings;
 using CEActExtraction.Settings.ExtractionTypes;
-using CECommon.Interfaces;
 using CECommon.Structures;
 using EvtaNo.Settings;
 using ImageMagick;
@@ -59,7 +58,7 @@ namespace EvtaNo.Example
 
                 using (var remover = new Remover(new ConsoleProgress(), process.ProcessId, CancellationToken.None))
                 {
-                    ((IActivity)remover).Execute(process, settings, null);
+                    remover.Execute(process, settings, null);
                 }
 
                 process.Attachments.ForEach(doc => Print(doc, ""));
